@@ -153,7 +153,7 @@ namespace PRIDAZO.WSControlVentas.Class
         {
             try
             {
-                var Config = WebConfigurationManager.OpenWebConfiguration("~");
+                var Config = WebConfigurationManager.OpenWebConfiguration(System.Web.Hosting.HostingEnvironment.ApplicationVirtualPath);
                 var AppSettings = Config.AppSettings;
 
                 AppSettings.Settings[key].Value = value;

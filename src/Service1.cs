@@ -18,8 +18,8 @@ namespace PRIDAZO.WSControlVentas
             }
             catch (Exception)
             {
-                // A failed status check reports the customs service as available.
-                return true;
+                // A failed status check reports the customs service as unavailable.
+                return false;
             }
         }
 

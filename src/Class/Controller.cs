@@ -293,7 +293,7 @@ namespace PRIDAZO.WSControlVentas.Class
         {
             try
             {
-                // Exceptions reach Service1, which maps them to true.
+                // Exceptions reach Service1, which maps them to false.
                 return Aduana.ComprobarServicio();
             }
             catch (Exception)

@@ -51,7 +51,7 @@ namespace PRIDAZO.WSControlVentas.Class
             {
                 // The full payload, encoded and decoded, goes to the daily log.
                 writeLog("INF", $"Base64={xmlTrx}");
-                byte[] encodedDataAsBytes = System.Convert.FromBase64String(xmlTrx);
+                byte[] encodedDataAsBytes = Convert.FromBase64String(xmlTrx);
                 xmlTrx = System.Text.Encoding.UTF8.GetString(encodedDataAsBytes);
                 writeLog("INF", xmlTrx);
 
@@ -156,26 +156,15 @@ namespace PRIDAZO.WSControlVentas.Class
         {
             try
             {
-                Transaccion iData;
+                XmlSerializer serializer = new XmlSerializer(typeof(Transaccion));
+                MemoryStream memoryStream = new MemoryStream();
+                StreamWriter streamWriter = new StreamWriter(memoryStream);
 
-                try
-                {
-                    XmlSerializer serializer = new XmlSerializer(typeof(Transaccion));
-                    MemoryStream memoryStream = new MemoryStream();
-                    StreamWriter streamWriter = new StreamWriter(memoryStream);
+                streamWriter.Write(data);
+                streamWriter.Flush();
+                memoryStream.Position = 0;
 
-                    streamWriter.Write(data);
-                    streamWriter.Flush();
-                    memoryStream.Position = 0;
-
-                    iData = (Transaccion)serializer.Deserialize(memoryStream);
-
-                    return iData;
-                }
-                catch
-                {
-                    throw;
-                }
+                return (Transaccion)serializer.Deserialize(memoryStream);
             }
             catch (Exception)
             {
@@ -191,7 +180,6 @@ namespace PRIDAZO.WSControlVentas.Class
         {
             writeLog("INF", "groupItemsTransaction.Begin");
 
-            Transaccion transaccionTemp = trx;
             List<Item> lItems = new List<Item>();
 
             try
@@ -199,7 +187,7 @@ namespace PRIDAZO.WSControlVentas.Class
                 List<string> lItemsDuplicados = trx.Items.GroupBy(g => g.CodigoBarras).Where(w => w.Count() > 1).Select(s => s.Key).ToList();
 
                 // With no duplicates the list is returned untouched.
-                if (lItemsDuplicados.Count() == 0)
+                if (lItemsDuplicados.Count == 0)
                     return trx;
 
                 foreach (Item nIt in trx.Items)
@@ -223,9 +211,9 @@ namespace PRIDAZO.WSControlVentas.Class
                     }
                 }
 
-                transaccionTemp.Items = lItems;
+                trx.Items = lItems;
 
-                return transaccionTemp;
+                return trx;
             }
             catch (Exception e)
             {
@@ -258,10 +246,10 @@ namespace PRIDAZO.WSControlVentas.Class
                         NumeroDocumento = cliente.SelectSingleNode("Cliente/NumeroDocumento").InnerText,
                         Nacionalidad = cliente.SelectSingleNode("Cliente/Nacionalidad").InnerText,
                         MontoFranquicia = cliente.SelectSingleNode("Cliente/MontoFranquicia").InnerText,
-                        Residente = cliente.SelectSingleNode("Cliente/Residente").InnerText == "S" ? true : false,
-                        AcumulaFranquicia = cliente.SelectSingleNode("Cliente/AcumulaFranquicia").InnerText == "S" ? true : false,
-                        AfectaFranquicia = cliente.SelectSingleNode("Cliente/AfectaFranquicia").InnerText == "S" ? true : false,
-                        MayorDeEdad = cliente.SelectSingleNode("Cliente/MayorDeEdad").InnerText == "S" ? true : false
+                        Residente = cliente.SelectSingleNode("Cliente/Residente").InnerText == "S",
+                        AcumulaFranquicia = cliente.SelectSingleNode("Cliente/AcumulaFranquicia").InnerText == "S",
+                        AfectaFranquicia = cliente.SelectSingleNode("Cliente/AfectaFranquicia").InnerText == "S",
+                        MayorDeEdad = cliente.SelectSingleNode("Cliente/MayorDeEdad").InnerText == "S"
                     });
                 }
 
@@ -280,7 +268,7 @@ namespace PRIDAZO.WSControlVentas.Class
             try
             {
                 ErrAduana = new List<int>() { 6005, 6006, 6007, 6008, 6009, 7000, 7001, 7006, 7008, 7013, 7015, 7016, 7017, 42034, 3022, 10083, 27200, 27202, 27203, 27204, 27205, 27206, 27207, 27208, 27209, 27210, 27211, 27212, 27213, 27214, 27215, 27216, 27217, 27218, 27219, 27220, 27221, 27222, 27223, 27224, 27225, 27226, 27227, 27228, 27229, 27230, 27231, 27232, 27233, 27234, 27235, 27236, 27237, 27238, 27239, 27240, 27250, 27300, 27301, 27304, 27305, 27306, 27308, 27309, 27310, 27311, 27316, 31341, 12637 };
-                return resp.Errores.Count(w => ErrAduana.Contains(w.Codigo)) > 0 ? true : false;
+                return resp.Errores.Count(w => ErrAduana.Contains(w.Codigo)) > 0;
             }
             catch (Exception)
             {

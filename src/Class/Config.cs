@@ -79,7 +79,7 @@ namespace PRIDAZO.WSControlVentas.Class
             }
             set
             {
-                EditConfig("Token", value.ToString());
+                EditConfig("Token", value);
             }
         }
 
@@ -91,7 +91,7 @@ namespace PRIDAZO.WSControlVentas.Class
             }
             set
             {
-                EditConfig("Sign", value.ToString());
+                EditConfig("Sign", value);
             }
         }
 
@@ -153,12 +153,11 @@ namespace PRIDAZO.WSControlVentas.Class
         {
             try
             {
-                var Config = WebConfigurationManager.OpenWebConfiguration(System.Web.Hosting.HostingEnvironment.ApplicationVirtualPath);
-                var AppSettings = Config.AppSettings;
+                var configuration = WebConfigurationManager.OpenWebConfiguration(System.Web.Hosting.HostingEnvironment.ApplicationVirtualPath);
 
-                AppSettings.Settings[key].Value = value;
+                configuration.AppSettings.Settings[key].Value = value;
 
-                Config.Save(ConfigurationSaveMode.Modified);
+                configuration.Save(ConfigurationSaveMode.Modified);
             }
             catch (Exception) { }
         }

@@ -30,7 +30,7 @@ namespace PRIDAZO.WSControlVentas.Tests
         }
         #endregion
 
-        #region Jobs
+        #region Operations
         [Fact]
         public void ComprobarServicioAduana()
         {
